@@ -1,0 +1,328 @@
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Text;
+using System.Text.Json;
+using System.Text.Json.Serialization;
+using System.Threading.Tasks;
+using AsyncAwaitBestPractices;
+using Microsoft.AspNetCore.SignalR.Client;
+using Newtonsoft.Json.Linq;
+using Polly;
+using Polly.Retry;
+using Refit;
+using Sentry;
+using Sledgemapper.Messages;
+using Sledgemapper.Shared.Entities;
+using TinyMessenger;
+
+namespace Sledgemapper
+{
+    public class CommunicationManager
+    {
+        private readonly ChannelsQueue _queue;
+        private readonly AsyncRetryPolicy _retryPolicy;
+        public readonly Session SessionData;
+        private AuthenticateResponse _authenticateResponse;
+
+        public TinyMessengerHub Messenger { get; }
+        public IMapApi Api { get; }
+        public HubConnection Connection { get; }
+
+
+        public CommunicationManager(Session sessionData, TinyMessengerHub messenger)
+        {
+            Messenger = messenger;
+            _queue = new ChannelsQueue(Messenger);
+            var root = "http://mapserver.example:5001";
+            CheckLogin();
+            _retryPolicy = Policy
+              .Handle<ApiException>(ex => ex.StatusCode == HttpStatusCode.RequestTimeout)
+              .Or<HttpRequestException>()
+              .RetryAsync(3);
+            SessionData = sessionData;
+
+
+            Connection = new HubConnectionBuilder()
+              .WithAutomaticReconnect()
+              .WithUrl(root + "/SledgemapperHub", options =>
+              {
+                  options.AccessTokenProvider = () => Task.FromResult(_authenticateResponse.Token);
+              })
+              .Build();
+
+            Api = RestService.For<IMapApi>(
+              new HttpClient(new AuthenticatedHttpClientHandler(GetToken))
+              {
+                  BaseAddress = new Uri(root)
+              });
+            Connection.On<Session>("UpdateMap", map =>
+            {
+                SessionData.Map = map.Map;
+                SessionData.Walls = map.Walls;
+                SessionData.Overlays = map.Overlays;
+            });
+            Connection.On<Player>("PlayerUpdate", (player) =>
+            {
+                var match = SessionData.Players.FirstOrDefault(m => m.UserId == player.UserId);
+                if (match != null)
+                {
+                    match.Position = player.Position;
+                }
+                else
+                {
+                    SessionData.Players.Add(player);
+                }
+            });
+            Connection.On<Tile>("DeleteTile", (tile) =>
+            {
+                SessionData.Map.Remove(tile.ToString(), out var oldTile);
+            });
+            Connection.On<Wall>("DeleteWall", (tile) =>
+            {
+                SessionData.Walls.Remove(tile.ToString(), out var oldTile);
+            });
+            Connection.On<Note>("DeleteNote", (tile) =>
+            {
+                SessionData.Notes.Remove(tile.ToString(), out var oldTile);
+            });
+            Connection.On<Overlay>("DeleteOverlay", (tile) =>
+            {
+                SessionData.Overlays.Remove(tile.ToString(), out var oldTile);
+            });
+
+            Connection.On<Tile>("NewTile", (tile) =>
+            {
+                SessionData.Map.Remove(tile.ToString(), out var oldTile);
+                SessionData.Map.TryAdd(tile.ToString(), tile);
+            });
+            Connection.On<Room>("NewRoom", (room) =>
+            {
+                SessionData.Rooms.Remove(room.ToString(), out var oldRoom);
+
+                SessionData.Rooms.TryAdd(room.ToString(), room);
+            });
+            Connection.On<Line>("NewLine", (line) =>
+            {
+                SessionData.Lines.Remove(line.ToString(), out var oldLine);
+                SessionData.Lines.TryAdd(line.ToString(), line);
+            });
+            Connection.On("RefreshPlayers", () =>
+            {
+                if (!string.IsNullOrWhiteSpace(State.Instance.MapName))
+                    Connection?.SendAsync("UpdatePosition", State.Instance.MapName, State.Instance.MapId,
+                      SessionData.Players.First(p => p.UserId == new Guid(_authenticateResponse.Id)));
+            });
+            Connection.On<Player>("RemovePlayer", (player) =>
+            {
+                var match = SessionData.Players.FirstOrDefault(m => m.UserId == player.UserId);
+                if (match != null)
+                {
+                    SessionData.Players.Remove(match);
+                }
+            });
+            Connection.On<Wall>("NewWall", (tile) =>
+            {
+                SessionData.Walls.Remove(tile.ToString(), out var oldTile);
+                SessionData.Walls.TryAdd(tile.ToString(), tile);
+            });
+            Connection.On<Overlay>("NewOverlay", (tile) =>
+            {
+                SessionData.Overlays.Remove(tile.ToString(), out var oldTile);
+                SessionData.Overlays.TryAdd(tile.ToString(), tile);
+            });
+            Connection.On<Note>("NewNote", (note) =>
+            {
+                SessionData.Notes.AddOrUpdate(note.ToString(), note, (key, oldnote) => note);
+            });
+            Connection.On<Player>("NewPlayer", (player) =>
+            {
+                var match = SessionData.Players.FirstOrDefault(m => m.UserId == player.UserId);
+                if (match == null)
+                {
+                    SessionData.Players.Add(player);
+                }
+                else
+                {
+                    match.Color = player.Color;
+                    match.Position = player.Position;
+                }
+            });
+            Connection.On<Ping>("Ping", (ping) =>
+            {
+                SessionData.Pings.TryAdd(Guid.NewGuid(), ping);
+            });
+        }
+
+
+        public void Enqueue(BaseMapEntity entity, TileAction action)
+        {
+            switch (action)
+            {
+                case TileAction.Add:
+                    switch (entity)
+                    {
+                        case Tile tile:
+                            _queue.Enqueue(async () => await Execute(async () => await Api.NewTile(tile, State.Instance.CampaignId, State.Instance.MapId)
+                              .ConfigureAwait(false)));
+                            break;
+                        case Overlay overlay:
+                            _queue.Enqueue(async () => await Execute(async () => await Api.NewOverlay(overlay, State.Instance.CampaignId, State.Instance.MapId)
+                              .ConfigureAwait(false)));
+                            break;
+                        case Wall wall:
+                            _queue.Enqueue(async () => await Execute(async () => await Api.NewWall(wall, State.Instance.CampaignId, State.Instance.MapId)
+                              .ConfigureAwait(false)));
+                            break;
+                        case Note note:
+                            _queue.Enqueue(async () => await Execute(async () => await Api.NewNote(note, State.Instance.CampaignId, State.Instance.MapId)
+                              .ConfigureAwait(false)));
+                            break;
+                        case Room room:
+                            _queue.Enqueue(async () => await Execute(async () => await Api.NewRoom(room, State.Instance.CampaignId, State.Instance.MapId)
+                              .ConfigureAwait(false)));
+                            break;
+                        case Line line:
+                            _queue.Enqueue(async () => await Execute(async () => await Api.NewLine(line, State.Instance.CampaignId, State.Instance.MapId)
+                              .ConfigureAwait(false)));
+                            break;
+                    }
+                    break;
+                case TileAction.Delete:
+                    switch (entity)
+                    {
+                        case Tile tile:
+                            _queue.Enqueue(async () => await Execute(async () => await Api.DeleteTile(tile, State.Instance.CampaignId, State.Instance.MapId)
+                              .ConfigureAwait(false)));
+                            break;
+                        case Overlay overlay:
+                            _queue.Enqueue(async () => await Execute(async () => await Api.DeleteOverlay(overlay, State.Instance.CampaignId, State.Instance.MapId)
+                              .ConfigureAwait(false)));
+                            break;
+                        case Wall wall:
+                            _queue.Enqueue(async () => await Execute(async () => await Api.DeleteWall(wall, State.Instance.CampaignId, State.Instance.MapId)
+                              .ConfigureAwait(false)));
+                            break;
+                        case Note note:
+                            _queue.Enqueue(async () => await Execute(async () => await Api.DeleteNote(note, State.Instance.CampaignId, State.Instance.MapId)
+                              .ConfigureAwait(false)));
+                            break;
+                    }
+                    break;
+            }
+        }
+
+        private async Task Execute(Func<Task> call)
+        {
+            await Policy
+              .Handle<ApiException>(ex => ex.StatusCode == HttpStatusCode.RequestTimeout)
+              .Or<HttpRequestException>()
+              .RetryForeverAsync()
+              .ExecuteAsync(async () =>
+              {
+                  await call.Invoke().ConfigureAwait(false);
+              }).ConfigureAwait(false);
+        }
+
+        private Task<string> GetToken()
+        {
+            return Task.FromResult(_authenticateResponse?.Token ?? "");
+        }
+
+        public async Task<List<Campaign>> GetCampaigns()
+        {
+            try
+            {
+                var campaigns = await _retryPolicy.ExecuteAsync(Api.GetCampaigns);
+                return campaigns;
+            }
+            catch (Exception e)
+            {
+                SentrySdk.CaptureException(e);
+                Messenger.Publish(new ErrorMessage(this, "Error loading campaigns"));
+            }
+            return null;
+        }
+        public async Task<List<Session>> GetMaps(Guid campaignId)
+        {
+            try
+            {
+                var maps = await _retryPolicy.ExecuteAsync(() => Api.GetMaps(campaignId));
+                return maps;
+            }
+            catch (Exception e)
+            {
+                SentrySdk.CaptureException(e);
+                Messenger.Publish(new ErrorMessage(this, "Error loading maps"));
+            }
+            return null;
+        }
+        public async Task<List<Player>> GetPlayers(Guid campaignId)
+        {
+            try
+            {
+                var players = await _retryPolicy.ExecuteAsync(() => Api.GetPlayers(campaignId));
+                return players;
+            }
+            catch (Exception e)
+            {
+                SentrySdk.CaptureException(e);
+                Messenger.Publish(new ErrorMessage(this, "Error loading players"));
+            }
+            return null;
+        }
+
+        public async Task<AuthenticateResponse> Login(AuthenticateModel authenticateModel)
+        {
+            var loginResponse = await Policy
+              .Handle<ApiException>(ex => ex.StatusCode == HttpStatusCode.RequestTimeout)
+              .Or<HttpRequestException>()
+              .RetryAsync(3)
+              .ExecuteAsync(async () => { return await Api.Authenticate(authenticateModel); }).ConfigureAwait(false);
+
+
+            _authenticateResponse = loginResponse;
+            var json = JsonSerializer.Serialize(_authenticateResponse, null);
+            var s = Encoding.UTF8.GetBytes(json);
+            Program.helper.SaveUnencryptedTokenCache(JsonSerializer.SerializeToUtf8Bytes(_authenticateResponse, null));
+            return _authenticateResponse;
+        }
+
+        internal async Task Ping(Tile location)
+        {
+            if (Connection?.State == HubConnectionState.Connected)
+            {
+                await Connection.InvokeAsync("Ping", SessionData.SessionId, location);
+            }
+        }
+
+        public async Task<IMapApi.AuthResult> Register(RegisterModel registerModel)
+        {
+            var registerResponse = await Api.Register(registerModel).ConfigureAwait(false);
+            return registerResponse;
+        }
+
+        public void CheckLogin()
+        {
+            var unencrypted_cache = Program.helper.LoadUnencryptedTokenCache();
+            if (unencrypted_cache != null && unencrypted_cache.Any())
+            {
+                try
+                {
+                    _authenticateResponse = JsonSerializer.Deserialize<AuthenticateResponse>(Encoding.UTF8.GetString(unencrypted_cache), null);
+                    Messenger.Publish(new LoginSuccesfulMessage(this)
+                    {
+                        UserName = _authenticateResponse.Username,
+                        Initials = _authenticateResponse.Initials
+                    });
+                }
+                catch
+                {
+                }
+            }
+        }
+    }
+}

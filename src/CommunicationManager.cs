@@ -10,6 +10,7 @@ using System.Text.Json.Serialization;
 using System.Threading.Tasks;
 using AsyncAwaitBestPractices;
 using Microsoft.AspNetCore.SignalR.Client;
+using Microsoft.Extensions.Configuration;
 using Newtonsoft.Json.Linq;
 using Polly;
 using Polly.Retry;
@@ -37,7 +38,7 @@ namespace Sledgemapper
         {
             Messenger = messenger;
             _queue = new ChannelsQueue(Messenger);
-            var root = "http://mapserver.example:5001";
+            var root = new ConfigurationBuilder().AddEnvironmentVariables("SLEDGEMAPPER_").Build()["SERVER"] ?? "http://mapserver.example:5001";
             CheckLogin();
             _retryPolicy = Policy
               .Handle<ApiException>(ex => ex.StatusCode == HttpStatusCode.RequestTimeout)
@@ -285,9 +286,9 @@ namespace Sledgemapper
 
 
             _authenticateResponse = loginResponse;
-            var json = JsonSerializer.Serialize(_authenticateResponse, null);
+            var json = JsonSerializer.Serialize(_authenticateResponse, (JsonSerializerOptions)null);
             var s = Encoding.UTF8.GetBytes(json);
-            Program.helper.SaveUnencryptedTokenCache(JsonSerializer.SerializeToUtf8Bytes(_authenticateResponse, null));
+            Program.helper.SaveUnencryptedTokenCache(JsonSerializer.SerializeToUtf8Bytes(_authenticateResponse, (JsonSerializerOptions)null));
             return _authenticateResponse;
         }
 
@@ -312,7 +313,7 @@ namespace Sledgemapper
             {
                 try
                 {
-                    _authenticateResponse = JsonSerializer.Deserialize<AuthenticateResponse>(Encoding.UTF8.GetString(unencrypted_cache), null);
+                    _authenticateResponse = JsonSerializer.Deserialize<AuthenticateResponse>(Encoding.UTF8.GetString(unencrypted_cache), (JsonSerializerOptions)null);
                     Messenger.Publish(new LoginSuccesfulMessage(this)
                     {
                         UserName = _authenticateResponse.Username,

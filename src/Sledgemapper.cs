@@ -33,7 +33,7 @@ namespace Sledgemapper {
     /// </summary>
     public class Sledgemapper : Game {
         private readonly CommunicationManager _communicationManager;
-        private readonly Desktop _desktop;
+        private Desktop _desktop;
         private readonly GraphicsDeviceManager _graphics;
         private readonly TinyMessengerHub _messenger;
         private readonly Session _sessionData;
@@ -60,9 +60,9 @@ namespace Sledgemapper {
         public Sledgemapper() {
             _graphics = new GraphicsDeviceManager(this);
             _graphics.GraphicsProfile = GraphicsProfile.Reach;
-            _graphics.PreferMultiSampling = true;
+            // No multisampling: Mesa's software OpenGL (as under Xvfb) offers no multisampled visual, and asking for one fails the start.
+            _graphics.PreferMultiSampling = false;
             Content.RootDirectory = "Content";
-            _desktop = new Desktop();
             MyraEnvironment.Game = this;
             _sessionData = new Session();
             IsFixedTimeStep = true;
@@ -138,6 +138,8 @@ namespace Sledgemapper {
             _cachedContent = CachedContent.Instance;
             _outlineShader = Content.Load<Effect>("shaders/OutlineShader");
             MyraEnvironment.Game = this;
+            // Myra's Desktop needs the graphics device, which exists from LoadContent on.
+            _desktop = new Desktop();
             ResetRenderTarget();
             _mainWidget = new MainWidget(_communicationManager, _messenger, Window);
             _communicationManager.CheckLogin();
@@ -196,14 +198,14 @@ namespace Sledgemapper {
                         // Integer division truncates toward zero, so a negative pixel offset needs
                         // one subtracted to reach the tile to its left or above. For example, with
                         // TileSize 40, mouse.X of -10 gives 0, corrected to -1; mouse.X of -40
-                        // gives -1, then -2, so exact negative edges land one tile too far.
+                        // gives -1, an exact edge, and stays.
                         _state.HoveredTile.X = mouse.X / _state.TileSize;
                         _state.HoveredTile.Y = mouse.Y / _state.TileSize;
 
-                        if (mouse.X < 0) {
+                        if (mouse.X < 0 && mouse.X % _state.TileSize != 0) {
                             _state.HoveredTile.X--;
                         }
-                        if (mouse.Y < 0) {
+                        if (mouse.Y < 0 && mouse.Y % _state.TileSize != 0) {
                             _state.HoveredTile.Y--;
                         }
                     }
@@ -467,31 +469,28 @@ namespace Sledgemapper {
                     case Keys.Left:
                         if (_oldState.IsKeyUp(Keys.Left) && keyboardState.IsKeyDown(Keys.Left)) {
                             _state.SelectedTile.X--;
-                            // These arrow-key updates send only MapId, while the mouse path sends
-                            // MapName and MapId. The hub method receives a different argument list
-                            // from each.
-                            _ = _communicationManager.Connection?.SendAsync("UpdatePosition", State.Instance.MapId, _state.SelectedTile);
+                            _ = _communicationManager.Connection?.SendAsync("UpdatePosition", State.Instance.MapName, State.Instance.MapId, _state.SelectedTile);
                         }
                         break;
 
                     case Keys.Right:
                         if (_oldState.IsKeyUp(Keys.Right) && keyboardState.IsKeyDown(Keys.Right)) {
                             _state.SelectedTile.X++;
-                            _ = _communicationManager.Connection?.SendAsync("UpdatePosition", State.Instance.MapId, _state.SelectedTile);
+                            _ = _communicationManager.Connection?.SendAsync("UpdatePosition", State.Instance.MapName, State.Instance.MapId, _state.SelectedTile);
                         }
                         break;
 
                     case Keys.Up:
                         if (_oldState.IsKeyUp(Keys.Up) && keyboardState.IsKeyDown(Keys.Up)) {
                             _state.SelectedTile.Y--;
-                            _ = _communicationManager.Connection?.SendAsync("UpdatePosition", State.Instance.MapId, _state.SelectedTile);
+                            _ = _communicationManager.Connection?.SendAsync("UpdatePosition", State.Instance.MapName, State.Instance.MapId, _state.SelectedTile);
                         }
                         break;
 
                     case Keys.Down:
                         if (_oldState.IsKeyUp(Keys.Down) && keyboardState.IsKeyDown(Keys.Down)) {
                             _state.SelectedTile.Y++;
-                            _ = _communicationManager.Connection?.SendAsync("UpdatePosition", State.Instance.MapId, _state.SelectedTile);
+                            _ = _communicationManager.Connection?.SendAsync("UpdatePosition", State.Instance.MapName, State.Instance.MapId, _state.SelectedTile);
                         }
                         break;
                     default:
@@ -871,7 +870,7 @@ namespace Sledgemapper {
             // Lines and rooms are merged and drawn oldest first by Timestamp. A later delete room
             // therefore paints black over earlier shapes, and a later room or line paints white
             // over an earlier delete, so the order decides what shows.
-            BaseMapEntity[]? sorted = _sessionData.Lines.Values.Union(_sessionData.Rooms.Values).OrderBy(t => t.Timestamp).ToArray();
+            BaseMapEntity[]? sorted = _sessionData.Lines.Values.Union<BaseMapEntity>(_sessionData.Rooms.Values).OrderBy(t => t.Timestamp).ToArray();
 
             // Off-screen lines and rooms are skipped to save draw calls.
             for (var i = 0; i < sorted.Count(); i++) {

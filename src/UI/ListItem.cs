@@ -22,7 +22,7 @@ namespace Sledgemapper.UI
             ItemName = new Label("")
             {
                 Text = "Highfell",
-                TextColor = Myra.ColorStorage.CreateColor(32, 32, 32, 255),
+                TextColor = FontStashSharp.RichText.ColorStorage.CreateColor(32, 32, 32, 255),
                 Margin = new Thickness { Left = 10, Top = 0, Right = 0, Bottom = 0 },
                 VerticalAlignment = VerticalAlignment.Center,
                 Id = nameof(ItemName),

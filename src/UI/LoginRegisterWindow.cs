@@ -2,7 +2,6 @@ using Microsoft.Xna.Framework;
 using Myra.Graphics2D.UI;
 using Refit;
 using Sentry;
-using Sledgemapper.Interfaces.Api;
 using Sledgemapper.Messages;
 using Sledgemapper.Shared.Entities;
 using System;

@@ -1,4 +1,5 @@
 using AsyncAwaitBestPractices;
+using Microsoft.AspNetCore.SignalR.Client;
 using Microsoft.Xna.Framework;
 using Microsoft.Xna.Framework.Graphics;
 using Myra.Graphics2D;
@@ -98,6 +99,8 @@ namespace Sledgemapper.UI
 			MenuCampaignPlayers.Selected += OnMenuCampaignPlayersSelected;
 			MenuMapOpen.Selected += OnMenuMapOpen;
 			MenuMapNew.Selected += OnMenuMapNew;
+			MenuFileQuit.Selected += (s, e) => Myra.MyraEnvironment.Game.Exit();
+			MenuHelpAbout.Selected += (s, e) => new Label { Text = "Sledgemapper", Padding = new Thickness(20) }.ShowInModalWindow(Desktop, "About");
 
 			// Menu items that need a session start disabled. Login enables the campaign items, a
 			// campaign selection enables the map and player items, and an opened map enables sync
@@ -187,7 +190,6 @@ namespace Sledgemapper.UI
 
 		private void OnBtnToolbarDeleteClicked(object sender, EventArgs e)
 		{
-			Messenger.Publish(new ErrorMessage(this, "test"));
 			State.Instance.InsertMode = InsertMode.NewDelete;
 			ClearSelection();
 			((ImageTextButton)sender).Border = new SolidBrush(Color.Red);

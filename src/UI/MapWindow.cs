@@ -1,4 +1,5 @@
 using System;
+using Myra.Graphics2D;
 using Myra.Graphics2D.UI;
 using Sledgemapper.Messages;
 using TinyMessenger;

@@ -1,5 +1,6 @@
 using Myra.Graphics2D.Brushes;
 using Myra.Graphics2D.TextureAtlases;
+using Myra.Graphics2D;
 using Myra.Graphics2D.UI;
 using Sledgemapper.Messages;
 using Sledgemapper.Shared;

@@ -1,3 +1,4 @@
+using Myra.Graphics2D;
 using Myra.Graphics2D.UI;
 using Sledgemapper.Shared.Entities;
 using System.Threading.Tasks;

@@ -291,13 +291,18 @@ namespace Sledgemapper.UI
 			// and the map id set just above.
 			var serverMap = await CommunicationManager.Api.GetMap(State.Instance.CampaignId, State.Instance.MapId);
 			
-			// The connection is started only when it is not already connected, because StartAsync
-			// on a connection that is already running throws.
-			if (CommunicationManager.Connection.State != Microsoft.AspNetCore.SignalR.Client.HubConnectionState.Connected)
+			// The connection is started only when it is disconnected, because StartAsync on a
+			// connection that is already running or starting throws; a start already under way
+			// (asked for by the new-map dialog) is waited for.
+			if (CommunicationManager.Connection.State == Microsoft.AspNetCore.SignalR.Client.HubConnectionState.Disconnected)
 			{
 				await CommunicationManager.Connection.StartAsync();
-				UpdateConnectionState(CommunicationManager.Connection);
 			}
+			while (CommunicationManager.Connection.State == Microsoft.AspNetCore.SignalR.Client.HubConnectionState.Connecting)
+			{
+				await System.Threading.Tasks.Task.Delay(50);
+			}
+			UpdateConnectionState(CommunicationManager.Connection);
 
 			// The client joins the hub session for this map before the local data is replaced with
 			// the server copy.

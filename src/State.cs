@@ -67,6 +67,12 @@ namespace Sledgemapper {
                 Y = 1,
             };
 
+            SelectedSnapPoint = new SnapPoint() {
+                X = 1,
+                Y = 1,
+                Index = 1
+            };
+
             TileSize = 30;
             LineWidth = 1;
             ViewportCenter = new Vector3(0, 0, 0);

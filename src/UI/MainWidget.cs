@@ -291,16 +291,17 @@ namespace Sledgemapper.UI
 			// and the map id set just above.
 			var serverMap = await CommunicationManager.Api.GetMap(State.Instance.CampaignId, State.Instance.MapId);
 			
-			// The connection is started only when it is disconnected, because StartAsync on a
-			// connection that is already running or starting throws; a start already under way
-			// (asked for by the new-map dialog) is waited for.
+			// A start or reconnect already under way (the new-map dialog asks for one) is waited
+			// for; the connection is started only when it is then disconnected, because StartAsync
+			// on a connection that is running or starting throws.
+			while (CommunicationManager.Connection.State == Microsoft.AspNetCore.SignalR.Client.HubConnectionState.Connecting
+				|| CommunicationManager.Connection.State == Microsoft.AspNetCore.SignalR.Client.HubConnectionState.Reconnecting)
+			{
+				await System.Threading.Tasks.Task.Delay(50);
+			}
 			if (CommunicationManager.Connection.State == Microsoft.AspNetCore.SignalR.Client.HubConnectionState.Disconnected)
 			{
 				await CommunicationManager.Connection.StartAsync();
-			}
-			while (CommunicationManager.Connection.State == Microsoft.AspNetCore.SignalR.Client.HubConnectionState.Connecting)
-			{
-				await System.Threading.Tasks.Task.Delay(50);
 			}
 			UpdateConnectionState(CommunicationManager.Connection);
 

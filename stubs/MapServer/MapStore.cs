@@ -1,5 +1,6 @@
-// A stand-in for the map server's storage: users, tokens, campaigns, maps and the players in them,
-// all held in memory only (nothing is persisted). One lock guards memberships and players.
+// A stand-in for the map server's storage: users, campaigns, maps and the players in them, all
+// held in memory only (nothing is persisted). One lock guards memberships and players. Tokens are
+// signed rather than stored, so a client's token still opens the hub after a server restart.
 using System.Collections.Concurrent;
 using System.Security.Claims;
 using System.Security.Cryptography;
@@ -31,11 +32,16 @@ public class MapStore
     private static readonly string[] Palette = { "#e6194b", "#3cb44b", "#4363d8", "#f58231", "#911eb4", "#42d4f4", "#f032e6", "#9a6324" };
     private readonly object _gate = new();
     private readonly ConcurrentDictionary<string, User> _users = new(StringComparer.OrdinalIgnoreCase);
-    private readonly ConcurrentDictionary<string, User> _tokens = new();
+    private readonly byte[] _tokenKey;
     private readonly ConcurrentDictionary<Guid, CampaignData> _campaigns = new();
     private readonly ConcurrentDictionary<Guid, CampaignData> _campaignOfMap = new();
     private readonly Dictionary<string, (Guid MapId, Guid UserId)> _connections = new();
     private readonly Dictionary<(Guid MapId, Guid UserId), Tile> _lastPositions = new();
+
+    public MapStore(IConfiguration configuration)
+    {
+        _tokenKey = Encoding.UTF8.GetBytes(configuration["TokenKey"] ?? "map server stand-in");
+    }
 
     /// <summary>Adds the account; null when its e-mail is already taken.</summary>
     public User Register(RegisterModel model)
@@ -55,12 +61,20 @@ public class MapStore
         var name = (string.IsNullOrWhiteSpace(model.Username) ? model.Email : model.Username)?.Trim() ?? "";
         if (!_users.TryGetValue(name, out var user) || user.PasswordHash != Hash(user.Salt, model.Password ?? ""))
             return (null, null);
-        var token = Convert.ToHexString(RandomNumberGenerator.GetBytes(32));
-        _tokens[token] = user;
-        return (user, token);
+        var payload = Convert.ToBase64String(Encoding.UTF8.GetBytes($"{user.Id}|{user.Initials}|{user.Username}"));
+        return (user, $"{payload}.{Sign(payload)}");
     }
 
-    public User UserByToken(string token) => token != null && _tokens.TryGetValue(token, out var user) ? user : null;
+    /// <summary>The user a token was signed for (Id, Initials, Username), or null for a bad token.</summary>
+    public User UserByToken(string token)
+    {
+        var parts = token?.Split('.');
+        if (parts is not { Length: 2 } || parts[1] != Sign(parts[0])) return null;
+        var fields = Encoding.UTF8.GetString(Convert.FromBase64String(parts[0])).Split('|', 3);
+        return new User { Id = Guid.Parse(fields[0]), Initials = fields[1], Username = fields[2] };
+    }
+
+    private string Sign(string payload) => Convert.ToHexString(HMACSHA256.HashData(_tokenKey, Encoding.UTF8.GetBytes(payload)));
 
     public User UserOf(ClaimsPrincipal principal) =>
         principal?.Identity?.Name is { } name && _users.TryGetValue(name, out var user) ? user : null;

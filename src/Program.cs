@@ -15,7 +15,7 @@ namespace Sledgemapper
         private static void Main()
         {
             var storage = new StorageCreationPropertiesBuilder("sledgemapper.cache",
-                    Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData), "Sledgemapper"))
+                    Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.LocalApplicationData, Environment.SpecialFolderOption.Create), "Sledgemapper"))
                 .WithUnprotectedFile()
                 .Build();
             helper = MsalCacheHelper.CreateAsync(storage).GetAwaiter().GetResult();

@@ -423,12 +423,13 @@ namespace Sledgemapper.UI
 				using (var stream = File.OpenText(dialog.FilePath))
 				{
 					// The file holds a Session serialized with Newtonsoft.Json, as written by the
-					// save handler. Only map, overlays, walls, rooms and lines are copied, and the
-					// other session fields keep their current values.
+					// save handler. Map, overlays, walls, notes, rooms and lines are copied, and the
+					// players, pings, session name and session id keep their current values.
 					var session = (Session)new Newtonsoft.Json.JsonSerializer().Deserialize(stream, typeof(Session));
 					CommunicationManager.SessionData.Map = session.Map;
 					CommunicationManager.SessionData.Overlays = session.Overlays;
 					CommunicationManager.SessionData.Walls = session.Walls;
+					CommunicationManager.SessionData.Notes = session.Notes;
 					CommunicationManager.SessionData.Rooms = session.Rooms;
 					CommunicationManager.SessionData.Lines = session.Lines;
 				}
@@ -453,8 +454,8 @@ namespace Sledgemapper.UI
 				// entirely.
 				using (var stream = File.CreateText(dialog.FilePath))
 				{
-					// The entire session data object is written as JSON, including fields that the
-					// load handler does not read back.
+					// The entire session data object is written as JSON, including the players,
+					// pings, session name and session id, which the load handler does not read back.
 					new Newtonsoft.Json.JsonSerializer().Serialize(stream, CommunicationManager.SessionData);
 				}
 			};

@@ -65,6 +65,9 @@ namespace Sledgemapper
                 SessionData.Map = map.Map;
                 SessionData.Walls = map.Walls;
                 SessionData.Overlays = map.Overlays;
+                SessionData.Notes = map.Notes;
+                SessionData.Lines = map.Lines;
+                SessionData.Rooms = map.Rooms;
             });
             Connection.On<Player>("PlayerUpdate", (player) =>
             {
@@ -115,7 +118,7 @@ namespace Sledgemapper
             {
                 if (!string.IsNullOrWhiteSpace(State.Instance.MapName))
                     Connection?.SendAsync("UpdatePosition", State.Instance.MapName, State.Instance.MapId,
-                      SessionData.Players.First(p => p.UserId == new Guid(_authenticateResponse.Id)));
+                      State.Instance.SelectedTile);
             });
             Connection.On<Player>("RemovePlayer", (player) =>
             {

@@ -90,10 +90,9 @@ namespace Sledgemapper {
             // tiles and grid would be wiped or hidden.
             ApplyShaderToMap();
 
-            // SpriteSortMode.Texture groups draws by texture, not call order. The grid and
-            // previews can therefore land above or below tiles depending on texture, not on where
-            // they sit in the list below.
-            _spriteBatch.Begin(SpriteSortMode.Texture,
+            // SpriteSortMode.Deferred keeps call order, so each layer below is drawn over the ones
+            // before it.
+            _spriteBatch.Begin(SpriteSortMode.Deferred,
                                 null,
                                 SamplerState.PointClamp,
                                 null,
@@ -922,18 +921,10 @@ namespace Sledgemapper {
                 Rectangle? overlaySource = _spriteSheet.SourceRectangle(overlay.ID);
                 float x, y;
                 // Intersection overlays sit on a grid corner and cell overlays on the cell centre.
-                // The first two draws only run for intersections, and the two draws below run for
-                // both kinds.
+                // The shadow and the sprite below are drawn once for both kinds.
                 if (overlay.Intersection) {
                      x = overlay.X * _state.TileSize;
                      y = overlay.Y * _state.TileSize;
-                    _spriteBatch.Draw(_spriteSheet.Texture, new Vector2(x + (_state.TileSize / 25), y + (_state.TileSize / 25)), overlaySource,
-                                       Color.Black * 0.2f, MathHelper.ToRadians(90 * overlay.Rotation),
-                                       new Vector2(overlaySource.Value.Width / 2, overlaySource.Value.Height / 2), ((_state.TileSize - 10f) / overlaySource.Value.Width), SpriteEffects.None, 0f);
-                    _spriteBatch.Draw(_spriteSheet.Texture, new Vector2(x, y), overlaySource,
-                                       Settings.Instance.OverlayTintColor, MathHelper.ToRadians(90 * overlay.Rotation),
-                                       new Vector2(overlaySource.Value.Width / 2, overlaySource.Value.Height / 2), (_state.TileSize - 10f) / overlaySource.Value.Width, SpriteEffects.None, 0f);
-
                 } else {
                      x = (overlay.X * _state.TileSize) + (_state.TileSize / 2f);
                      y = (overlay.Y * _state.TileSize) + (_state.TileSize / 2f);

@@ -7,7 +7,7 @@ namespace Sledgemapper.UI
 {
     /// <summary>
     /// Panel with a campaign name field and a "New" button. It is meant to be hosted as the content
-    /// of a Myra Window, because a click closes the containing window.
+    /// of a Myra Window, because a successful click closes the containing window.
     /// </summary>
     public class CampaignWindow : VerticalStackPanel
     {
@@ -37,8 +37,8 @@ namespace Sledgemapper.UI
 
         /// <summary>
         /// When the name fails ValidateTextbox, the handler returns and the window stays open. Any
-        /// failure of the server call is reported to Sentry and the window closes anyway, with no
-        /// message shown.
+        /// failure of the server call is reported to Sentry and shown in the error banner, and the
+        /// window stays open.
         /// </summary>
         private async void OnButtonNewCampaignClicked(object sender, System.EventArgs e)
         {
@@ -52,8 +52,9 @@ namespace Sledgemapper.UI
             catch (System.Exception ex)
             {
                 SentrySdk.CaptureException(ex);
+                Messenger.Publish(new Messages.ErrorMessage(this, "Error creating campaign"));
+                return;
             }
-            // This is reached after both success and a swallowed exception.
             this.GetContainingWindow().Close();  
         }
 

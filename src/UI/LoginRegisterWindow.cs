@@ -148,7 +148,7 @@ namespace Sledgemapper.UI
                     });
 
                     _authResponse = auth;
-                    successful = true;
+                    successful = _authResponse != null;
                 }
                 else
                 {

@@ -48,6 +48,7 @@ namespace Sledgemapper.UI
                 this.GetContainingWindow().Close();
             };
             BtnLoadCampaign.Click += BtnLoadCampaign_Click;
+            BtnCancelCampaign.Click += (s, e) => this.GetContainingWindow().Close();
         }
 
         private void BtnLoadCampaign_Click(object sender, EventArgs e)

@@ -32,6 +32,7 @@ namespace Sledgemapper.UI
                 ShowAddPLayerWindow();
                 this.GetContainingWindow().Close();
             };
+            BtnCancelCampaign.Click += (s, e) => this.GetContainingWindow().Close();
         }
 
         /// <summary>

@@ -6,7 +6,8 @@ namespace Sledgemapper.UI
 {
     /// <summary>
     /// Panel with an e-mail field and an "Invite" button that adds that registered user to the
-    /// current campaign. It is hosted as the content of a Myra Window, which a click closes.
+    /// current campaign. It is hosted as the content of a Myra Window, which a successful invite
+    /// closes.
     /// </summary>
     public class PlayerWindow : VerticalStackPanel
     {
@@ -35,6 +36,8 @@ namespace Sledgemapper.UI
             catch (System.Exception ex)
             {
                 SentrySdk.CaptureException(ex);
+                CommunicationManager.Messenger.Publish(new Messages.ErrorMessage(this, "Error inviting player"));
+                return;
             }
             this.GetContainingWindow().Close();
         }

@@ -19,10 +19,10 @@ namespace Sledgemapper.UI
     {
         private string _selectedMap;
         private Guid _selectedMapId;
-        public VerticalStackPanel StackCampaignsList;
-        public TextButton BtnNewCampaign;
-        public TextButton BtnLoadCampaign;
-        public TextButton BtnCancelCampaign;
+        public VerticalStackPanel StackMapsList;
+        public TextButton BtnNewMap;
+        public TextButton BtnLoadMap;
+        public TextButton BtnCancelMap;
 
         public MapList()
         {
@@ -40,18 +40,18 @@ namespace Sledgemapper.UI
 
             BuildUI();
 
-            BtnNewCampaign.Click += (s, e) => {
+            BtnNewMap.Click += (s, e) => {
                 OnMenuMapNew(s, e);
 
                 // The new-map dialog is shown first, then this list's window is closed, so only
                 // the new dialog stays open.
                 this.GetContainingWindow().Close();
             };
-            BtnLoadCampaign.Click += BtnLoadCampaign_Click;
-            BtnCancelCampaign.Click += (s, e) => this.GetContainingWindow().Close();
+            BtnLoadMap.Click += BtnLoadMap_Click;
+            BtnCancelMap.Click += (s, e) => this.GetContainingWindow().Close();
         }
 
-        private void BtnLoadCampaign_Click(object sender, EventArgs e)
+        private void BtnLoadMap_Click(object sender, EventArgs e)
         {
             // Load does nothing until a row has been picked; both a name and a non-empty id are
             // required, so an empty Guid from a bad tag never opens a map.
@@ -90,7 +90,7 @@ namespace Sledgemapper.UI
                 // stay a Guid.
                 listItem.Tag = map.SessionId;
                 listItem.TouchUp += OnMapSelected;
-                StackCampaignsList.AddChild(listItem);
+                StackMapsList.AddChild(listItem);
             }
             return true;
         }
@@ -129,7 +129,7 @@ namespace Sledgemapper.UI
 
         private void BuildUI()
         {
-            // StackCampaigns
+            // StackMaps
             // Title
             var title = new Label("")
             {
@@ -138,24 +138,24 @@ namespace Sledgemapper.UI
                 HorizontalAlignment = HorizontalAlignment.Center
             };
 
-            // Campaigns vertical stackpanel in scrollviewer
-            StackCampaignsList = new VerticalStackPanel
+            // Maps vertical stackpanel in scrollviewer
+            StackMapsList = new VerticalStackPanel
             {
                 DefaultProportion = new Proportion
                 {
                     Type = ProportionType.Auto
                 },
-                Id = "StackCampaignsList"
+                Id = "StackMapsList"
             };
 
             // Fixed height keeps the dialog size stable; longer map lists scroll inside it.
             var scrollviewer = new ScrollViewer
             {
                 Height = 250,
-                Content = StackCampaignsList
+                Content = StackMapsList
             };
 
-            BtnNewCampaign = new TextButton
+            BtnNewMap = new TextButton
             {
                 Width = 70,
                 Height = 20,
@@ -166,10 +166,10 @@ namespace Sledgemapper.UI
 
                 HorizontalAlignment = HorizontalAlignment.Center,
 
-                Id = "BtnNewCampaign"
+                Id = "BtnNewMap"
             };
 
-            BtnLoadCampaign = new TextButton
+            BtnLoadMap = new TextButton
             {
                 Width = 70,
                 Height = 20,
@@ -180,10 +180,10 @@ namespace Sledgemapper.UI
 
                 HorizontalAlignment = HorizontalAlignment.Center,
 
-                Id = "BtnLoadCampaign"
+                Id = "BtnLoadMap"
             };
 
-            BtnCancelCampaign = new TextButton
+            BtnCancelMap = new TextButton
             {
                 Width = 70,
                 Height = 20,
@@ -194,7 +194,7 @@ namespace Sledgemapper.UI
 
                 HorizontalAlignment = HorizontalAlignment.Center,
 
-                Id = "BtnCancelCampaign"
+                Id = "BtnCancelMap"
             };
 
             // Button horizontal stackpanel
@@ -203,9 +203,9 @@ namespace Sledgemapper.UI
                 Spacing = 15,
                 HorizontalAlignment = HorizontalAlignment.Right
             };
-            buttonStack.Widgets.Add(BtnNewCampaign);
-            buttonStack.Widgets.Add(BtnLoadCampaign);
-            buttonStack.Widgets.Add(BtnCancelCampaign);
+            buttonStack.Widgets.Add(BtnNewMap);
+            buttonStack.Widgets.Add(BtnLoadMap);
+            buttonStack.Widgets.Add(BtnCancelMap);
 
             Spacing = 13;
             Width = 400;

@@ -11,8 +11,8 @@ namespace Sledgemapper.UI
     /// </summary>
     public class MapWindow : VerticalStackPanel
     {
-        public TextBox TxtCampaign;
-        public TextButton BtnNewCampaign;
+        public TextBox TxtMap;
+        public TextButton BtnNewMap;
 
         public MapWindow()
         {
@@ -30,7 +30,7 @@ namespace Sledgemapper.UI
 
             BuildUI();
 
-            BtnNewCampaign.Click += OnButtonNewMapClicked;
+            BtnNewMap.Click += OnButtonNewMapClicked;
         }
 
         private async void OnButtonNewMapClicked(object sender, EventArgs e)
@@ -47,7 +47,7 @@ namespace Sledgemapper.UI
 
             var (window, content) = ((TextButton)sender).GetParentContentInWindow<MapWindow>();
             // Stops with no request when the name textbox fails its validation.
-            if(!content.TxtCampaign.ValidateTextbox())
+            if(!content.TxtMap.ValidateTextbox())
             {
                 return;
             }
@@ -64,7 +64,7 @@ namespace Sledgemapper.UI
             var sessionGuid = Guid.Empty;
             try
             {
-                sessionGuid = await CommunicationManager.Api.NewSession( State.Instance.CampaignId, content.TxtCampaign.Text );
+                sessionGuid = await CommunicationManager.Api.NewSession( State.Instance.CampaignId, content.TxtMap.Text );
                 // An empty Guid from the server counts as failure, like an exception.
                 successful = sessionGuid != Guid.Empty;
             }
@@ -78,7 +78,7 @@ namespace Sledgemapper.UI
             if(successful)
             {
                 // The map opens under the typed name with the id the server returned.
-                Messenger.Publish(new MapOpenedMessage(this, content.TxtCampaign.Text, sessionGuid));
+                Messenger.Publish(new MapOpenedMessage(this, content.TxtMap.Text, sessionGuid));
                 window.Close();
             }
         }
@@ -91,11 +91,11 @@ namespace Sledgemapper.UI
                 Text = "Map"
             };
 
-            // Campaign textbox
-            TxtCampaign = new TextBox("")
+            // Map textbox
+            TxtMap = new TextBox("")
             {
                 GridColumn = 1,
-                Id = "TxtCampaign"
+                Id = "TxtMap"
             };
 
             // Inputbox grid
@@ -117,16 +117,16 @@ namespace Sledgemapper.UI
             });
 
             inputGrid.Widgets.Add(label);
-            inputGrid.Widgets.Add(TxtCampaign);
+            inputGrid.Widgets.Add(TxtMap);
 
-            BtnNewCampaign = new TextButton("")
+            BtnNewMap = new TextButton("")
             {
                 Text = "New",
                 Padding = new Thickness(10, 5),
 
                 HorizontalAlignment = HorizontalAlignment.Center,
 
-                Id = "BtnNewCampaign"
+                Id = "BtnNewMap"
             };
 
             Spacing = 16;
@@ -137,7 +137,7 @@ namespace Sledgemapper.UI
             Padding = new Thickness(10);
 
             Widgets.Add(inputGrid);
-            Widgets.Add(BtnNewCampaign);
+            Widgets.Add(BtnNewMap);
         }
     }
 }

@@ -12,9 +12,9 @@ namespace Sledgemapper.UI
     public class PlayerList : VerticalStackPanel
     {
         protected readonly CommunicationManager CommunicationManager;
-        public VerticalStackPanel StackCampaignsList;
+        public VerticalStackPanel StackPlayersList;
         public TextButton BtnInvitePlayer;
-        public TextButton BtnCancelCampaign;
+        public TextButton BtnCancel;
 
         public PlayerList()
         {
@@ -32,7 +32,7 @@ namespace Sledgemapper.UI
                 ShowAddPLayerWindow();
                 this.GetContainingWindow().Close();
             };
-            BtnCancelCampaign.Click += (s, e) => this.GetContainingWindow().Close();
+            BtnCancel.Click += (s, e) => this.GetContainingWindow().Close();
         }
 
         /// <summary>
@@ -51,7 +51,7 @@ namespace Sledgemapper.UI
                 // Player rows get no tag or selection handler, so they are display only.
                 var listItem = new ListItem();
                 listItem.ItemName.Text = player.UserName;
-                StackCampaignsList.AddChild(listItem);
+                StackPlayersList.AddChild(listItem);
             }
             return true;
         }
@@ -74,16 +74,16 @@ namespace Sledgemapper.UI
             };
 
             // Players vertical stackpanel in scrollviewer
-            StackCampaignsList = new VerticalStackPanel()
+            StackPlayersList = new VerticalStackPanel()
             {
                 MinHeight = 350,
                 MaxHeight = 350,
-                Id = "StackCampaignsList"
+                Id = "StackPlayersList"
             };
 
             var scrollviewer = new ScrollViewer
             {
-                Content = StackCampaignsList,
+                Content = StackPlayersList,
             };
 
             BtnInvitePlayer = new TextButton
@@ -100,7 +100,7 @@ namespace Sledgemapper.UI
                 Id = "BtnInvitePlayer"
             };
 
-            BtnCancelCampaign = new TextButton
+            BtnCancel = new TextButton
             {
                 Width = 70,
                 Height = 20,
@@ -111,7 +111,7 @@ namespace Sledgemapper.UI
 
                 HorizontalAlignment = HorizontalAlignment.Center,
 
-                Id = "BtnCancelCampaign"
+                Id = "BtnCancel"
             };
 
             // Button horizontal stackpanel
@@ -121,7 +121,7 @@ namespace Sledgemapper.UI
                 HorizontalAlignment = HorizontalAlignment.Right
             };
             buttonStack.Widgets.Add(BtnInvitePlayer);
-            buttonStack.Widgets.Add(BtnCancelCampaign);
+            buttonStack.Widgets.Add(BtnCancel);
 
             Spacing = 13;
             Width = 400;

@@ -83,35 +83,35 @@ namespace Sledgemapper
             });
             Connection.On<Tile>("DeleteTile", (tile) =>
             {
-                SessionData.Map.Remove(tile.ToString(), out var oldTile);
+                SessionData.Map.Remove(tile.ToString(), out _);
             });
             Connection.On<Wall>("DeleteWall", (tile) =>
             {
-                SessionData.Walls.Remove(tile.ToString(), out var oldTile);
+                SessionData.Walls.Remove(tile.ToString(), out _);
             });
             Connection.On<Note>("DeleteNote", (tile) =>
             {
-                SessionData.Notes.Remove(tile.ToString(), out var oldTile);
+                SessionData.Notes.Remove(tile.ToString(), out _);
             });
             Connection.On<Overlay>("DeleteOverlay", (tile) =>
             {
-                SessionData.Overlays.Remove(tile.ToString(), out var oldTile);
+                SessionData.Overlays.Remove(tile.ToString(), out _);
             });
 
             Connection.On<Tile>("NewTile", (tile) =>
             {
-                SessionData.Map.Remove(tile.ToString(), out var oldTile);
+                SessionData.Map.Remove(tile.ToString(), out _);
                 SessionData.Map.TryAdd(tile.ToString(), tile);
             });
             Connection.On<Room>("NewRoom", (room) =>
             {
-                SessionData.Rooms.Remove(room.ToString(), out var oldRoom);
+                SessionData.Rooms.Remove(room.ToString(), out _);
 
                 SessionData.Rooms.TryAdd(room.ToString(), room);
             });
             Connection.On<Line>("NewLine", (line) =>
             {
-                SessionData.Lines.Remove(line.ToString(), out var oldLine);
+                SessionData.Lines.Remove(line.ToString(), out _);
                 SessionData.Lines.TryAdd(line.ToString(), line);
             });
             Connection.On("RefreshPlayers", () =>
@@ -130,12 +130,12 @@ namespace Sledgemapper
             });
             Connection.On<Wall>("NewWall", (tile) =>
             {
-                SessionData.Walls.Remove(tile.ToString(), out var oldTile);
+                SessionData.Walls.Remove(tile.ToString(), out _);
                 SessionData.Walls.TryAdd(tile.ToString(), tile);
             });
             Connection.On<Overlay>("NewOverlay", (tile) =>
             {
-                SessionData.Overlays.Remove(tile.ToString(), out var oldTile);
+                SessionData.Overlays.Remove(tile.ToString(), out _);
                 SessionData.Overlays.TryAdd(tile.ToString(), tile);
             });
             Connection.On<Note>("NewNote", (note) =>
@@ -289,9 +289,7 @@ namespace Sledgemapper
 
 
             _authenticateResponse = loginResponse;
-            var json = JsonSerializer.Serialize(_authenticateResponse, (JsonSerializerOptions)null);
-            var s = Encoding.UTF8.GetBytes(json);
-            Program.helper.SaveUnencryptedTokenCache(JsonSerializer.SerializeToUtf8Bytes(_authenticateResponse, (JsonSerializerOptions)null));
+            Program.helper.SaveUnencryptedTokenCache(JsonSerializer.SerializeToUtf8Bytes(_authenticateResponse));
             return _authenticateResponse;
         }
 
@@ -316,7 +314,7 @@ namespace Sledgemapper
             {
                 try
                 {
-                    _authenticateResponse = JsonSerializer.Deserialize<AuthenticateResponse>(Encoding.UTF8.GetString(unencrypted_cache), (JsonSerializerOptions)null);
+                    _authenticateResponse = JsonSerializer.Deserialize<AuthenticateResponse>(Encoding.UTF8.GetString(unencrypted_cache));
                     Messenger.Publish(new LoginSuccesfulMessage(this)
                     {
                         UserName = _authenticateResponse.Username,

@@ -184,12 +184,8 @@ namespace Sledgemapper {
         protected override void Update(GameTime gameTime) {
             KeyboardState keyboardState = Keyboard.GetState();
             if (IsActive) {
-                Viewport viewport = GraphicsDevice.Viewport;
-                Rectangle bounds = viewport.Bounds;
-
-                MouseState mouseStateRaw = Mouse.GetState();
-                if (bounds.Contains(mouseStateRaw.Position) && !_desktop.IsMouseOverGUI && !_desktop.HasModalWidget) {
-                    MouseState mouseState = Mouse.GetState();
+                MouseState mouseState = Mouse.GetState();
+                if (GraphicsDevice.Viewport.Bounds.Contains(mouseState.Position) && !_desktop.IsMouseOverGUI && !_desktop.HasModalWidget) {
                     Point mouse = new Point(mouseState.Position.X - (int)_state.ViewportCenter.X, mouseState.Position.Y - (int)_state.ViewportCenter.Y);
                     // The hovered tile is frozen while a context menu is open, so a menu action
                     // applies to the tile it was opened on.
@@ -780,7 +776,7 @@ namespace Sledgemapper {
                 // Y is negated in Atan2 because screen Y grows downward. The rotation origin is
                 // the start corner, so thickness grows to one side of the line rather than
                 // centring on it.
-                var angle = (float)-Math.Atan2((float)start_Y - end_y, (float)end_x - start_x);
+                var angle = (float)-Math.Atan2(start_Y - end_y, end_x - start_x);
                 _spriteBatch.Draw(_whiteRectangle, new Rectangle(start_x, start_Y, length, thickness), null, Color.White, angle, new Vector2(0f, 0f), SpriteEffects.None, 1f);
             }
         }
@@ -989,14 +985,11 @@ namespace Sledgemapper {
         private void DrawPlayers() {
             // For labels, the first font larger than the tile is picked. The scale is then
             // recomputed per player so the initials fill the space they get.
-            KeyValuePair<string, SpriteFont> result = _fonts.FirstOrDefault(m => int.Parse(m.Key.Replace("font", "")) > _state.TileSize);
-            SpriteFont? f = result.Value;
-            if (f is null) {
-                result = _fonts.Last();
-                f = result.Value;
+            SpriteFont font = _fonts.FirstOrDefault(m => int.Parse(m.Key.Replace("font", "")) > _state.TileSize).Value;
+            if (font is null) {
+                font = _fonts.Last().Value;
             }
 
-            SpriteFont font = f;
             var fontScale = _state.TileSize / (font.LineSpacing * 3f);
 
             // Players are grouped by tile. One player fills the tile, two split it left and right,
@@ -1251,14 +1244,10 @@ namespace Sledgemapper {
                         }
 
                         // The measurement labels use the first font larger than a third of a tile.
-                        var result = _fonts.FirstOrDefault(m => int.Parse(m.Key.Replace("font", "")) > _state.TileSize / 3);
-                        SpriteFont? f = result.Value;
-                        if (f is null) {
-                            result = _fonts.Last();
-                            f = result.Value;
+                        SpriteFont font = _fonts.FirstOrDefault(m => int.Parse(m.Key.Replace("font", "")) > _state.TileSize / 3).Value;
+                        if (font is null) {
+                            font = _fonts.Last().Value;
                         }
-
-                        SpriteFont font = f;
 
                         var textScale = 1.2f;
                         var subX = Math.Abs(endX - startX);

@@ -241,7 +241,6 @@ namespace Sledgemapper {
             ySQ = Math.Pow((HoveredTile.Y + 1) * TileSize - mousePosition.Y, 2);
             distance = Math.Sqrt(xSQ + ySQ);
             if (distance < TileSize / 3) {
-                SelectedOverlay.X = SelectedOverlay.X;
                 SelectedOverlay.Y = SelectedOverlay.Y + 1;
                 SelectedOverlay.Intersection = true;
                 return;

@@ -173,18 +173,14 @@ namespace Sledgemapper.UI
 
 		private void EditNote(Note note)
 		{
-			State state = State.Instance;
-
 			// SelectedNote gets a separate Note with the same position and text, while the note
 			// window is handed the original instance.
-			Note selectedNote = new Note
+			State.Instance.SelectedNote = new Note
 			{
 				X = note.X,
 				Y = note.Y,
 				Text = note.Text
 			};
-
-			state.SelectedNote = selectedNote;
 			new NoteWindow(CommunicationManager, note).ShowInModalWindow(Desktop, $" Note on { note.X}:{ note.Y}");
 		}
 
@@ -294,12 +290,12 @@ namespace Sledgemapper.UI
 			// A start or reconnect already under way (the new-map dialog asks for one) is waited
 			// for; the connection is started only when it is then disconnected, because StartAsync
 			// on a connection that is running or starting throws.
-			while (CommunicationManager.Connection.State == Microsoft.AspNetCore.SignalR.Client.HubConnectionState.Connecting
-				|| CommunicationManager.Connection.State == Microsoft.AspNetCore.SignalR.Client.HubConnectionState.Reconnecting)
+			while (CommunicationManager.Connection.State == HubConnectionState.Connecting
+				|| CommunicationManager.Connection.State == HubConnectionState.Reconnecting)
 			{
 				await System.Threading.Tasks.Task.Delay(50);
 			}
-			if (CommunicationManager.Connection.State == Microsoft.AspNetCore.SignalR.Client.HubConnectionState.Disconnected)
+			if (CommunicationManager.Connection.State == HubConnectionState.Disconnected)
 			{
 				await CommunicationManager.Connection.StartAsync();
 			}
@@ -514,23 +510,23 @@ namespace Sledgemapper.UI
 		/// <summary>
 		/// Maps every HubConnectionState value to label text.
 		/// </summary>
-		private void UpdateConnectionState(Microsoft.AspNetCore.SignalR.Client.HubConnection connection)
+		private void UpdateConnectionState(HubConnection connection)
 		{
 			switch (connection.State)
 			{
-				case Microsoft.AspNetCore.SignalR.Client.HubConnectionState.Connected:
+				case HubConnectionState.Connected:
 					this.lblConnectionStatus.Text = "Connected";
 					break;
 
-				case Microsoft.AspNetCore.SignalR.Client.HubConnectionState.Connecting:
+				case HubConnectionState.Connecting:
 					this.lblConnectionStatus.Text = "Connecting";
 					break;
 
-				case Microsoft.AspNetCore.SignalR.Client.HubConnectionState.Disconnected:
+				case HubConnectionState.Disconnected:
 					this.lblConnectionStatus.Text = "Disconnected";
 					break;
 
-				case Microsoft.AspNetCore.SignalR.Client.HubConnectionState.Reconnecting:
+				case HubConnectionState.Reconnecting:
 					this.lblConnectionStatus.Text = "Reconnecting";
 					break;
 			}

@@ -102,7 +102,6 @@ namespace Sledgemapper.UI
         private void OnMapSelected(object sender, EventArgs e)
         {
             var item = sender as ListItem;
-            var content = item.GetParentContentInWindow<Widget>();
 
             var grid = item.Parent as Grid;
 

@@ -35,16 +35,6 @@ namespace Sledgemapper.UI
 
         private async void OnButtonNewMapClicked(object sender, EventArgs e)
         {
-            // Traverse dialog window
-            var container = ((TextButton)sender).Parent;
-
-            // Walks up until a Window is reached; this throws if the button is not hosted in a
-            // window.
-            while (!(container is Window))
-            {
-                container = container.Parent;
-            }
-
             var (window, content) = ((TextButton)sender).GetParentContentInWindow<MapWindow>();
             // Stops with no request when the name textbox fails its validation.
             if(!content.TxtMap.ValidateTextbox())

@@ -69,21 +69,15 @@ namespace Sledgemapper.UI
 
         private void EditNote(Note note)
         {
-            var state = State.Instance;
-
             // SelectedNote gets a copy holding position and text, so the editor works from a
             // separate object rather than the stored note.
-            var newNote = new Note {
+            State.Instance.SelectedNote = new Note {
                 X = note.X,
                 Y = note.Y,
                 Text = note.Text
             };
 
-            state.SelectedNote = newNote;
-
-            var noteContainer = new NoteWindow(CommunicationManager, note);
-
-            noteContainer.ShowInModalWindow(Desktop, $" Note on {note.X}:{note.Y}");
+            new NoteWindow(CommunicationManager, note).ShowInModalWindow(Desktop, $" Note on {note.X}:{note.Y}");
         }
 
         private void BuildUI()

@@ -60,7 +60,7 @@ namespace Sledgemapper.UI
 
         private void OnButtonNoteCancelClick(object sender, EventArgs e)
         {
-            var (window, content) = ((TextButton)sender).GetParentContentInWindow<Widget>();
+            var (window, _) = ((TextButton)sender).GetParentContentInWindow<Widget>();
             window.Close();
         }
 

@@ -85,17 +85,17 @@ namespace Sledgemapper
             {
                 SessionData.Map.Remove(tile.ToString(), out _);
             });
-            Connection.On<Wall>("DeleteWall", (tile) =>
+            Connection.On<Wall>("DeleteWall", (wall) =>
             {
-                SessionData.Walls.Remove(tile.ToString(), out _);
+                SessionData.Walls.Remove(wall.ToString(), out _);
             });
-            Connection.On<Note>("DeleteNote", (tile) =>
+            Connection.On<Note>("DeleteNote", (note) =>
             {
-                SessionData.Notes.Remove(tile.ToString(), out _);
+                SessionData.Notes.Remove(note.ToString(), out _);
             });
-            Connection.On<Overlay>("DeleteOverlay", (tile) =>
+            Connection.On<Overlay>("DeleteOverlay", (overlay) =>
             {
-                SessionData.Overlays.Remove(tile.ToString(), out _);
+                SessionData.Overlays.Remove(overlay.ToString(), out _);
             });
 
             Connection.On<Tile>("NewTile", (tile) =>
@@ -128,15 +128,15 @@ namespace Sledgemapper
                     SessionData.Players.Remove(match);
                 }
             });
-            Connection.On<Wall>("NewWall", (tile) =>
+            Connection.On<Wall>("NewWall", (wall) =>
             {
-                SessionData.Walls.Remove(tile.ToString(), out _);
-                SessionData.Walls.TryAdd(tile.ToString(), tile);
+                SessionData.Walls.Remove(wall.ToString(), out _);
+                SessionData.Walls.TryAdd(wall.ToString(), wall);
             });
-            Connection.On<Overlay>("NewOverlay", (tile) =>
+            Connection.On<Overlay>("NewOverlay", (overlay) =>
             {
-                SessionData.Overlays.Remove(tile.ToString(), out _);
-                SessionData.Overlays.TryAdd(tile.ToString(), tile);
+                SessionData.Overlays.Remove(overlay.ToString(), out _);
+                SessionData.Overlays.TryAdd(overlay.ToString(), overlay);
             });
             Connection.On<Note>("NewNote", (note) =>
             {

@@ -590,11 +590,11 @@ namespace Sledgemapper {
             _state.ViewportCenter = new Vector3(_state.ViewportCenter.X + deltaX, _state.ViewportCenter.Y + deltaY, _state.ViewportCenter.Z);
         }
 
-        private void DrawDelete(Room tile) {
-            var start_x = tile.Start.X * _state.TileSize;
-            var start_Y = tile.Start.Y * _state.TileSize;
-            var end_x = tile.End.X * _state.TileSize;
-            var end_y = tile.End.Y * _state.TileSize;
+        private void DrawDelete(Room room) {
+            var start_x = room.Start.X * _state.TileSize;
+            var start_y = room.Start.Y * _state.TileSize;
+            var end_x = room.End.X * _state.TileSize;
+            var end_y = room.End.Y * _state.TileSize;
             // A delete area with zero width or height is widened by TileSize/TileDeleteDivider on
             // each side, so a delete drawn along a grid line still covers a strip.
             var offset = _state.TileSize / Settings.Instance.TileDeleteDivider;
@@ -602,30 +602,30 @@ namespace Sledgemapper {
                 end_x += offset;
                 start_x -= offset;
             }
-            if (start_Y == end_y) {
+            if (start_y == end_y) {
                 end_y += offset;
-                start_Y -= offset;
+                start_y -= offset;
 
             }
             // Snap index 1 is the tile corner. Index 2 adds half a tile in X, 3 adds half in Y,
             // and 4 is the tile centre. Any other value is treated as 1.
-            switch (tile.Start.Index) {
+            switch (room.Start.Index) {
                 case 2:
                     start_x += _state.TileSize / 2;
                     break;
                 case 3:
-                    start_Y += _state.TileSize / 2;
+                    start_y += _state.TileSize / 2;
                     break;
                 case 4:
                     start_x += _state.TileSize / 2;
-                    start_Y += _state.TileSize / 2;
+                    start_y += _state.TileSize / 2;
                     break;
                 case 1:
                 default:
                     break;
             }
 
-            switch (tile.End.Index) {
+            switch (room.End.Index) {
                 case 2:
                     end_x += _state.TileSize / 2;
                     break;
@@ -642,21 +642,21 @@ namespace Sledgemapper {
             }
             // Rectangles are only drawn when both extents are non-zero. The cases below give a
             // top-left origin and positive size for each diagonal direction.
-            if (start_x != end_x && start_Y != end_y) {
+            if (start_x != end_x && start_y != end_y) {
                 Rectangle hitBox = default;
-                if (start_x < end_x && start_Y < end_y)
+                if (start_x < end_x && start_y < end_y)
                 {
-                    hitBox = new Rectangle(start_x, start_Y, end_x - start_x, end_y - start_Y);
-                } else if (start_x > end_x && start_Y > end_y)
+                    hitBox = new Rectangle(start_x, start_y, end_x - start_x, end_y - start_y);
+                } else if (start_x > end_x && start_y > end_y)
                   {
-                    hitBox = new Rectangle(start_x, start_Y, end_x - start_x, end_y - start_Y);
+                    hitBox = new Rectangle(start_x, start_y, end_x - start_x, end_y - start_y);
                 } else {
-                    if (end_y < start_Y) {
-                        hitBox = new Rectangle(start_x, end_y, end_x - start_x, start_Y - end_y);
+                    if (end_y < start_y) {
+                        hitBox = new Rectangle(start_x, end_y, end_x - start_x, start_y - end_y);
                     }
 
                     if (end_x < start_x) {
-                        hitBox = new Rectangle(end_x, start_Y, start_x - end_x, end_y - start_Y);
+                        hitBox = new Rectangle(end_x, start_y, start_x - end_x, end_y - start_y);
                     }
                 }
 
@@ -731,28 +731,28 @@ namespace Sledgemapper {
             }
         }
 
-        private void DrawLine(Line tile) {
-            var start_x = tile.Start.X * _state.TileSize;
-            var start_Y = tile.Start.Y * _state.TileSize;
-            var end_x = tile.End.X * _state.TileSize;
-            var end_y = tile.End.Y * _state.TileSize;
-            switch (tile.Start.Index) {
+        private void DrawLine(Line line) {
+            var start_x = line.Start.X * _state.TileSize;
+            var start_y = line.Start.Y * _state.TileSize;
+            var end_x = line.End.X * _state.TileSize;
+            var end_y = line.End.Y * _state.TileSize;
+            switch (line.Start.Index) {
                 case 2:
                     start_x += _state.TileSize / 2;
                     break;
                 case 3:
-                    start_Y += _state.TileSize / 2;
+                    start_y += _state.TileSize / 2;
                     break;
                 case 4:
                     start_x += _state.TileSize / 2;
-                    start_Y += _state.TileSize / 2;
+                    start_y += _state.TileSize / 2;
                     break;
                 case 1:
                 default:
                     break;
             }
 
-            switch (tile.End.Index) {
+            switch (line.End.Index) {
                 case 2:
                     end_x += _state.TileSize / 2;
                     break;
@@ -770,14 +770,14 @@ namespace Sledgemapper {
             // Lines are a one-pixel texture stretched to the line's length and rotated. Thickness
             // is Width tiles, for example Width 0.25 at 40 px gives 10 px. A zero-length line is
             // skipped.
-            var length = (int)Math.Sqrt(Math.Pow(start_x - end_x, 2) + Math.Pow(start_Y - end_y, 2));
-            var thickness = (int)(_state.TileSize * tile.Width);
+            var length = (int)Math.Sqrt(Math.Pow(start_x - end_x, 2) + Math.Pow(start_y - end_y, 2));
+            var thickness = (int)(_state.TileSize * line.Width);
             if (length > 0) {
                 // Y is negated in Atan2 because screen Y grows downward. The rotation origin is
                 // the start corner, so thickness grows to one side of the line rather than
                 // centring on it.
-                var angle = (float)-Math.Atan2(start_Y - end_y, end_x - start_x);
-                _spriteBatch.Draw(_whiteRectangle, new Rectangle(start_x, start_Y, length, thickness), null, Color.White, angle, new Vector2(0f, 0f), SpriteEffects.None, 1f);
+                var angle = (float)-Math.Atan2(start_y - end_y, end_x - start_x);
+                _spriteBatch.Draw(_whiteRectangle, new Rectangle(start_x, start_y, length, thickness), null, Color.White, angle, new Vector2(0f, 0f), SpriteEffects.None, 1f);
             }
         }
 
@@ -1115,28 +1115,28 @@ namespace Sledgemapper {
             _spriteBatch.End();
         }
 
-        private void DrawRoom(Room tile) {
-            var start_x = tile.Start.X * _state.TileSize;
-            var start_Y = tile.Start.Y * _state.TileSize;
-            var end_x = tile.End.X * _state.TileSize;
-            var end_y = tile.End.Y * _state.TileSize;
-            switch (tile.Start.Index) {
+        private void DrawRoom(Room room) {
+            var start_x = room.Start.X * _state.TileSize;
+            var start_y = room.Start.Y * _state.TileSize;
+            var end_x = room.End.X * _state.TileSize;
+            var end_y = room.End.Y * _state.TileSize;
+            switch (room.Start.Index) {
                 case 2:
                     start_x += _state.TileSize / 2;
                     break;
                 case 3:
-                    start_Y += _state.TileSize / 2;
+                    start_y += _state.TileSize / 2;
                     break;
                 case 4:
                     start_x += _state.TileSize / 2;
-                    start_Y += _state.TileSize / 2;
+                    start_y += _state.TileSize / 2;
                     break;
                 case 1:
                 default:
                     break;
             }
 
-            switch (tile.End.Index) {
+            switch (room.End.Index) {
                 case 2:
                     end_x += _state.TileSize / 2;
                     break;
@@ -1152,23 +1152,23 @@ namespace Sledgemapper {
                     break;
             }
             // Same direction cases as DrawDelete. A room with zero width or height draws nothing.
-            if (start_x != end_x && start_Y != end_y) {
-                if (start_x < end_x && start_Y < end_y) {
-                    _spriteBatch.Draw(_whiteRectangle, new Rectangle(start_x, start_Y, end_x - start_x, end_y - start_Y), null, Color.White, 0f, Vector2.Zero, SpriteEffects.None, 1f);
+            if (start_x != end_x && start_y != end_y) {
+                if (start_x < end_x && start_y < end_y) {
+                    _spriteBatch.Draw(_whiteRectangle, new Rectangle(start_x, start_y, end_x - start_x, end_y - start_y), null, Color.White, 0f, Vector2.Zero, SpriteEffects.None, 1f);
                     return;
                 }
 
-                if (start_x > end_x && start_Y > end_y) {
-                    _spriteBatch.Draw(_whiteRectangle, new Rectangle(start_x, start_Y, end_x - start_x, end_y - start_Y), null, Color.White, 0f, Vector2.Zero, SpriteEffects.None, 1f);
+                if (start_x > end_x && start_y > end_y) {
+                    _spriteBatch.Draw(_whiteRectangle, new Rectangle(start_x, start_y, end_x - start_x, end_y - start_y), null, Color.White, 0f, Vector2.Zero, SpriteEffects.None, 1f);
                     return;
                 }
 
-                if (end_y < start_Y) {
-                    _spriteBatch.Draw(_whiteRectangle, new Rectangle(start_x, end_y, end_x - start_x, start_Y - end_y), null, Color.White, 0f, Vector2.Zero, SpriteEffects.None, 1f);
+                if (end_y < start_y) {
+                    _spriteBatch.Draw(_whiteRectangle, new Rectangle(start_x, end_y, end_x - start_x, start_y - end_y), null, Color.White, 0f, Vector2.Zero, SpriteEffects.None, 1f);
                 }
 
                 if (end_x < start_x) {
-                    _spriteBatch.Draw(_whiteRectangle, new Rectangle(end_x, start_Y, start_x - end_x, end_y - start_Y), null, Color.White, 0f, Vector2.Zero, SpriteEffects.None, 1f);
+                    _spriteBatch.Draw(_whiteRectangle, new Rectangle(end_x, start_y, start_x - end_x, end_y - start_y), null, Color.White, 0f, Vector2.Zero, SpriteEffects.None, 1f);
                 }
             }
         }
@@ -1350,26 +1350,26 @@ namespace Sledgemapper {
 
         private void DrawWalls() {
             for (var index = 0; index < _sessionData.Walls.Values.Count; index++) {
-                Wall? tile = _sessionData.Walls.Values.ElementAt(index);
+                Wall? wall = _sessionData.Walls.Values.ElementAt(index);
                 // The wall ID must be a key in the loaded walls folder, otherwise the lookup
                 // throws.
-                Texture2D? texture = _wallsContent[tile.ID ?? ""];
+                Texture2D? texture = _wallsContent[wall.ID ?? ""];
                 // Wall textures are scaled by height to one tile. The offset is half the scaled
                 // width, used to centre the wall's thickness on the grid line.
                 var textureScale = _state.TileSize / (float)texture.Height;
                 var offset = textureScale * texture.Width / 2;
-                var x = tile.X * _state.TileSize;
-                var y = tile.Y * _state.TileSize;
+                var x = wall.X * _state.TileSize;
+                var y = wall.Y * _state.TileSize;
                 // Rotation 1 shifts left by the half width and rotation 0 shifts down by it. The
                 // drawing angle is 90 * (Rotation - 1) degrees.
-                if (tile.Rotation == 1) {
+                if (wall.Rotation == 1) {
                     x -= (int)offset;
-                } else if (tile.Rotation == 0) {
+                } else if (wall.Rotation == 0) {
                     y += (int)offset;
                 }
 
                 _spriteBatch.Draw(texture, new Vector2(x, y), null, Color.White,
-                                   MathHelper.ToRadians(90 * (tile.Rotation - 1)),
+                                   MathHelper.ToRadians(90 * (wall.Rotation - 1)),
                                    new Vector2(0, 0), textureScale, SpriteEffects.None, 0f);
             }
         }
@@ -1387,12 +1387,12 @@ namespace Sledgemapper {
         /// the smallest wins.
         /// </summary>
         private bool GetPointerVector(Point target, out Vector2[] points) {
-            var topBar = _state.TileSize / 2;
+            var halfTile = _state.TileSize / 2;
 
-            var sideBar = 200 + topBar;
-            var topBar2 = 75 + topBar;
-            var bottomBar = 25 + topBar;
-            var endingOffeset = topBar;
+            var sideBar = 200 + halfTile;
+            var topBar = 75 + halfTile;
+            var bottomBar = 25 + halfTile;
+            var endingOffset = halfTile;
 
             points = Array.Empty<Vector2>();
 
@@ -1400,20 +1400,20 @@ namespace Sledgemapper {
                                      Window.ClientBounds.Height / 2 - (int)_state.ViewportCenter.Y);
             var vectorA = new Vector2(center.X, center.Y);
 
-            var vectorUI = new Vector2((target.X * _state.TileSize) + topBar, (target.Y * _state.TileSize) + topBar);
+            var vectorUI = new Vector2((target.X * _state.TileSize) + halfTile, (target.Y * _state.TileSize) + halfTile);
 
-            var sAB = new Vector2(Window.ClientBounds.Width - _state.ViewportCenter.X - endingOffeset, topBar2 - _state.ViewportCenter.Y);
-            var eAB = new Vector2(Window.ClientBounds.Width - _state.ViewportCenter.X - endingOffeset, Window.ClientBounds.Height - _state.ViewportCenter.Y - bottomBar);
+            var sAB = new Vector2(Window.ClientBounds.Width - _state.ViewportCenter.X - endingOffset, topBar - _state.ViewportCenter.Y);
+            var eAB = new Vector2(Window.ClientBounds.Width - _state.ViewportCenter.X - endingOffset, Window.ClientBounds.Height - _state.ViewportCenter.Y - bottomBar);
 
             var rightDeterminate = (((eAB.X - sAB.X) * (vectorA.Y - sAB.Y)) - ((eAB.Y - sAB.Y) * (vectorA.X - sAB.X))) /
                                    (((eAB.Y - sAB.Y) * (vectorUI.X - vectorA.X)) - ((eAB.X - sAB.X) * (vectorUI.Y - vectorA.Y)));
 
-            sAB = new Vector2(sideBar - _state.ViewportCenter.X, topBar2 - _state.ViewportCenter.Y);
-            eAB = new Vector2(Window.ClientBounds.Width - _state.ViewportCenter.X, topBar2 - _state.ViewportCenter.Y);
+            sAB = new Vector2(sideBar - _state.ViewportCenter.X, topBar - _state.ViewportCenter.Y);
+            eAB = new Vector2(Window.ClientBounds.Width - _state.ViewportCenter.X, topBar - _state.ViewportCenter.Y);
             var topDeterminate = (((eAB.X - sAB.X) * (vectorA.Y - sAB.Y)) - ((eAB.Y - sAB.Y) * (vectorA.X - sAB.X))) /
                                  (((eAB.Y - sAB.Y) * (vectorUI.X - vectorA.X)) - ((eAB.X - sAB.X) * (vectorUI.Y - vectorA.Y)));
 
-            sAB = new Vector2(sideBar - _state.ViewportCenter.X, topBar2 - _state.ViewportCenter.Y);
+            sAB = new Vector2(sideBar - _state.ViewportCenter.X, topBar - _state.ViewportCenter.Y);
             eAB = new Vector2(sideBar - _state.ViewportCenter.X, Window.ClientBounds.Height - _state.ViewportCenter.Y - bottomBar);
 
             var leftDeterminate = (((eAB.X - sAB.X) * (vectorA.Y - sAB.Y)) - ((eAB.Y - sAB.Y) * (vectorA.X - sAB.X))) /
@@ -1439,19 +1439,19 @@ namespace Sledgemapper {
                 // tile further outward, and the arrow points toward that edge.
                 switch (index) {
                     case 0:
-                        intersectX += topBar;
+                        intersectX += halfTile;
                         points = new Vector2[] { new Vector2(intersectX, intersectY), new Vector2(intersectX - 20, intersectY - 10), new Vector2(intersectX - 20, intersectY + 10), new Vector2(intersectX, intersectY) };
                         break;
                     case 1:
-                        intersectY -= topBar;
+                        intersectY -= halfTile;
                         points = new Vector2[] { new Vector2(intersectX, intersectY), new Vector2(intersectX - 10, intersectY + 20), new Vector2(intersectX + 10, intersectY + 20), new Vector2(intersectX, intersectY) };
                         break;
                     case 2:
-                        intersectX -= topBar;
+                        intersectX -= halfTile;
                         points = new Vector2[] { new Vector2(intersectX, intersectY), new Vector2(intersectX + 20, intersectY + 10), new Vector2(intersectX + 20, intersectY - 10), new Vector2(intersectX, intersectY) };
                         break;
                     case 3:
-                        intersectY += topBar;
+                        intersectY += halfTile;
                         points = new Vector2[] { new Vector2(intersectX, intersectY), new Vector2(intersectX + 10, intersectY - 20), new Vector2(intersectX - 10, intersectY - 20), new Vector2(intersectX, intersectY) };
                         break;
                     default:

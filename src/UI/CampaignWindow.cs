@@ -60,7 +60,7 @@ namespace Sledgemapper.UI
 
         private void BuildUI()
         {
-            var label1 = new Label("")
+            var label = new Label("")
             {
                 Text = "Campaign"
             };
@@ -91,7 +91,7 @@ namespace Sledgemapper.UI
                 }
             };
 
-           grid.Widgets.Add(label1);
+           grid.Widgets.Add(label);
            grid.Widgets.Add(TxtCampaign);
 
             BtnNewCampaign = new TextButton("")

@@ -283,11 +283,11 @@ namespace Sledgemapper.UI
             grpLogin.Widgets.Add(RdoLogin);
             grpLogin.Widgets.Add(RdoRegister);
 
-            var label1 = new Label("")
+            var lblUsernameCaption = new Label("")
             {
                 Text = "Username",
             };
-            var label2 = new Label("")
+            var lblPasswordCaption = new Label("")
             {
                 Text = "Password",
                 GridRow = 1
@@ -370,8 +370,8 @@ namespace Sledgemapper.UI
                 }
             };
 
-            grid.Widgets.Add(label1);
-            grid.Widgets.Add(label2);
+            grid.Widgets.Add(lblUsernameCaption);
+            grid.Widgets.Add(lblPasswordCaption);
             grid.Widgets.Add(TxtEmail);
             grid.Widgets.Add(TxtPassword);
             grid.Widgets.Add(LblFirstname);

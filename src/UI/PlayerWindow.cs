@@ -44,7 +44,7 @@ namespace Sledgemapper.UI
 
         private void BuildUI()
         {
-            var label1 = new Label("")
+            var label = new Label("")
             {
                 Text = "E-mail"
             };
@@ -73,7 +73,7 @@ namespace Sledgemapper.UI
                 }
             };
 
-            grid.Widgets.Add(label1);
+            grid.Widgets.Add(label);
             grid.Widgets.Add(TxtEmail);
 
             BtnInvitePlayer = new TextButton("")

@@ -43,8 +43,7 @@ namespace Sledgemapper.UI {
             // OnMenuCampaignNew always passes.
             BtnNewCampaign.Click += (s, e) => {
                 OnMenuCampaignNew(s, e);
-                Window w = this.GetContainingWindow();
-                w.Close();
+                this.GetContainingWindow().Close();
             };
 
             BtnLoadCampaign.Click += (s, e) => {
@@ -53,14 +52,12 @@ namespace Sledgemapper.UI {
                     // The chosen id and name were written to State when the row was clicked; the
                     // message only signals that selection.
                     Messenger.Publish(new CampaignSelectedMessage(this));
-                    Window w = this.GetContainingWindow();
-                    w.Close();
+                    this.GetContainingWindow().Close();
                 }
             };
 
             BtnCancelCampaign.Click += (s, e) => {
-                Window w = this.GetContainingWindow();
-                w.Close();
+                this.GetContainingWindow().Close();
             };
         }
 
